@@ -100,15 +100,9 @@ namespace System.Windows
     {
         private static readonly Deployment _current = new Deployment();
 
-        public static Deployment Current
-        {
-            get { return _current; }
-        }
+        public static Deployment Current => _current;
 
-        public Dispatcher Dispatcher
-        {
-            get { return Dispatcher.UI; }
-        }
+        public Dispatcher Dispatcher => Dispatcher.UI;
     }
 
     public enum MessageBoxButton { OK, OKCancel }
@@ -116,15 +110,9 @@ namespace System.Windows
 
     public static class MessageBox
     {
-        public static MessageBoxResult Show(string messageBoxText)
-        {
-            return Show(messageBoxText, string.Empty, MessageBoxButton.OK);
-        }
+        public static MessageBoxResult Show(string messageBoxText) => Show(messageBoxText, string.Empty, MessageBoxButton.OK);
 
-        public static MessageBoxResult Show(string messageBoxText, string caption, MessageBoxButton button)
-        {
-            return PhoneHost.Current.Ask(messageBoxText, caption, button);
-        }
+        public static MessageBoxResult Show(string messageBoxText, string caption, MessageBoxButton button) => PhoneHost.Current.Ask(messageBoxText, caption, button);
     }
 }
 
@@ -140,10 +128,7 @@ namespace System.Windows.Threading
         internal readonly List<DispatcherTimer> Timers = new List<DispatcherTimer>();
         internal Thread Thread;
 
-        public bool CheckAccess()
-        {
-            return Thread.CurrentThread == Thread;
-        }
+        public bool CheckAccess() => Thread.CurrentThread == Thread;
 
         public void BeginInvoke(Action a)
         {

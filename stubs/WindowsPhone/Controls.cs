@@ -33,10 +33,7 @@ namespace System.Windows.Controls
         public Thickness BorderThickness { get; set; }
         public Thickness Padding { get; set; }
 
-        public bool Focus()
-        {
-            return IsEnabled && Visibility == Visibility.Visible;
-        }
+        public bool Focus() => IsEnabled && Visibility == Visibility.Visible;
     }
 
     [ContentProperty("Content")]
@@ -55,15 +52,9 @@ namespace System.Windows.Controls
             }
         }
 
-        internal string ContentText
-        {
-            get { return _content is UIElement || _content == null ? null : _content.ToString(); }
-        }
+        internal string ContentText => _content is UIElement || _content == null ? null : _content.ToString();
 
-        protected internal override string ScreenText
-        {
-            get { return ContentText; }
-        }
+        protected internal override string ScreenText => ContentText;
 
         protected internal override IEnumerable<UIElement> GetVisualChildren()
         {
@@ -106,10 +97,7 @@ namespace System.Windows.Controls
         public UIElementCollection Children { get; private set; }
         public Brush Background { get; set; }
 
-        protected internal override IEnumerable<UIElement> GetVisualChildren()
-        {
-            return Children;
-        }
+        protected internal override IEnumerable<UIElement> GetVisualChildren() => Children;
     }
 
     public class StackPanel : Panel
@@ -155,10 +143,7 @@ namespace System.Windows.Controls
         public static void SetColumn(UIElement element, int value) { element.SetValue(ColumnProperty, value); }
 
         // on screen, the children are shown row by row, then column by column
-        protected internal override IEnumerable<UIElement> GetVisualChildren()
-        {
-            return Children.OrderBy(GetRow).ThenBy(GetColumn);
-        }
+        protected internal override IEnumerable<UIElement> GetVisualChildren() => Children.OrderBy(GetRow).ThenBy(GetColumn);
     }
 
     [ContentProperty("Child")]
@@ -198,10 +183,7 @@ namespace System.Windows.Controls
         public double FontSize { get; set; }
         public Brush Foreground { get; set; }
 
-        protected internal override string ScreenText
-        {
-            get { return string.IsNullOrEmpty(Text) ? null : Text; }
-        }
+        protected internal override string ScreenText => string.IsNullOrEmpty(Text) ? null : Text;
     }
 
     public class TextBox : Control
@@ -209,10 +191,7 @@ namespace System.Windows.Controls
         public string Text { get; set; }
         public TextWrapping TextWrapping { get; set; }
 
-        protected internal override string ScreenText
-        {
-            get { return "[" + Text + "]"; }
-        }
+        protected internal override string ScreenText => "[" + Text + "]";
 
         protected internal override bool OnTyped(string text)
         {
@@ -225,20 +204,14 @@ namespace System.Windows.Controls
 
     public class Button : ButtonBase
     {
-        protected internal override string ScreenText
-        {
-            get { return ContentText == null ? null : "<" + ContentText + ">"; }
-        }
+        protected internal override string ScreenText => ContentText == null ? null : "<" + ContentText + ">";
     }
 
     public class HyperlinkButton : ButtonBase
     {
         public Uri NavigateUri { get; set; }
 
-        protected internal override string ScreenText
-        {
-            get { return ContentText == null ? null : "> " + ContentText; }
-        }
+        protected internal override string ScreenText => ContentText == null ? null : "> " + ContentText;
 
         protected override void OnClick()
         {
@@ -250,10 +223,7 @@ namespace System.Windows.Controls
 
     public class CheckBox : ToggleButton
     {
-        protected internal override string ScreenText
-        {
-            get { return (IsChecked == true ? "[x] " : IsChecked == false ? "[ ] " : "[-] ") + ContentText; }
-        }
+        protected internal override string ScreenText => (IsChecked == true ? "[x] " : IsChecked == false ? "[ ] " : "[-] ") + ContentText;
     }
 
     public class Image : FrameworkElement
@@ -302,30 +272,18 @@ namespace System.Windows.Controls
             }
         }
 
-        internal IList<object> ItemList
-        {
-            get { return (_itemsSource ?? Items).Cast<object>().ToList(); }
-        }
+        internal IList<object> ItemList => (_itemsSource ?? Items).Cast<object>().ToList();
 
-        internal IList<UIElement> Containers
-        {
-            get { return _containers; }
-        }
+        internal IList<UIElement> Containers => _containers;
 
         private void OnSourceChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             Regenerate();
         }
 
-        protected virtual DependencyObject GetContainerForItemOverride()
-        {
-            return new ContentControl();
-        }
+        protected virtual DependencyObject GetContainerForItemOverride() => new ContentControl();
 
-        protected virtual bool IsItemItsOwnContainerOverride(object item)
-        {
-            return item is UIElement;
-        }
+        protected virtual bool IsItemItsOwnContainerOverride(object item) => item is UIElement;
 
         // One container per item: the item itself when it is an element, else the item template's content
         // (or the item as text) with the item as DataContext.
@@ -351,10 +309,7 @@ namespace System.Windows.Controls
             }
         }
 
-        protected internal override IEnumerable<UIElement> GetVisualChildren()
-        {
-            return _containers;
-        }
+        protected internal override IEnumerable<UIElement> GetVisualChildren() => _containers;
     }
 
     public class ListBoxItem : ContentControl
@@ -372,15 +327,9 @@ namespace System.Windows.Controls
 
     public class ListBox : Selector
     {
-        protected override DependencyObject GetContainerForItemOverride()
-        {
-            return new ListBoxItem();
-        }
+        protected override DependencyObject GetContainerForItemOverride() => new ListBoxItem();
 
-        protected override bool IsItemItsOwnContainerOverride(object item)
-        {
-            return item is ListBoxItem;
-        }
+        protected override bool IsItemItsOwnContainerOverride(object item) => item is ListBoxItem;
     }
 
     public delegate void SelectionChangedEventHandler(object sender, SelectionChangedEventArgs e);
@@ -538,9 +487,6 @@ namespace System.Windows.Shapes
 
     public class Ellipse : Shape
     {
-        protected internal override string ScreenText
-        {
-            get { return "ellipse " + Opacity.ToString(Globalization.CultureInfo.InvariantCulture); }
-        }
+        protected internal override string ScreenText => "ellipse " + Opacity.ToString(Globalization.CultureInfo.InvariantCulture);
     }
 }

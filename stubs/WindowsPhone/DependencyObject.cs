@@ -39,15 +39,9 @@ namespace System.Windows
         internal Type PropertyType;
         internal PropertyMetadata Metadata;
 
-        public static DependencyProperty Register(string name, Type propertyType, Type ownerType, PropertyMetadata typeMetadata)
-        {
-            return new DependencyProperty { Name = name, PropertyType = propertyType, Metadata = typeMetadata };
-        }
+        public static DependencyProperty Register(string name, Type propertyType, Type ownerType, PropertyMetadata typeMetadata) => new DependencyProperty { Name = name, PropertyType = propertyType, Metadata = typeMetadata };
 
-        public static DependencyProperty RegisterAttached(string name, Type propertyType, Type ownerType, PropertyMetadata defaultMetadata)
-        {
-            return Register(name, propertyType, ownerType, defaultMetadata);
-        }
+        public static DependencyProperty RegisterAttached(string name, Type propertyType, Type ownerType, PropertyMetadata defaultMetadata) => Register(name, propertyType, ownerType, defaultMetadata);
 
         internal object DefaultValue
         {
@@ -67,15 +61,9 @@ namespace System.Windows
         // raised after any dependency property changed; bindings whose source this is listen to it
         internal event Action<DependencyProperty> ValueChanged;
 
-        public Dispatcher Dispatcher
-        {
-            get { return Dispatcher.UI; }
-        }
+        public Dispatcher Dispatcher => Dispatcher.UI;
 
-        public bool CheckAccess()
-        {
-            return Dispatcher.UI.CheckAccess();
-        }
+        public bool CheckAccess() => Dispatcher.UI.CheckAccess();
 
         public object GetValue(DependencyProperty dp)
         {
@@ -174,10 +162,7 @@ namespace System.Windows
             set { base[key] = value; }
         }
 
-        public bool Contains(object key)
-        {
-            return ContainsKey(key);
-        }
+        public bool Contains(object key) => ContainsKey(key);
     }
 }
 

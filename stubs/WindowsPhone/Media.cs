@@ -14,15 +14,9 @@ namespace System.Windows.Media
         public byte G { get; set; }
         public byte B { get; set; }
 
-        public static Color FromArgb(byte a, byte r, byte g, byte b)
-        {
-            return new Color { A = a, R = r, G = g, B = b };
-        }
+        public static Color FromArgb(byte a, byte r, byte g, byte b) => new Color { A = a, R = r, G = g, B = b };
 
-        public override string ToString()
-        {
-            return string.Format("#{0:X2}{1:X2}{2:X2}{3:X2}", A, R, G, B);
-        }
+        public override string ToString() => string.Format("#{0:X2}{1:X2}{2:X2}{3:X2}", A, R, G, B);
     }
 
     public static class Colors
@@ -50,10 +44,7 @@ namespace System.Windows.Media
         }
         public Color Color { get; set; }
 
-        public override string ToString()
-        {
-            return Color.ToString();
-        }
+        public override string ToString() => Color.ToString();
     }
 
     public class FontFamily

@@ -73,15 +73,9 @@ namespace System.Windows.Navigation
             _frame = frame;
         }
 
-        public bool CanGoBack
-        {
-            get { return _frame.CanGoBack; }
-        }
+        public bool CanGoBack => _frame.CanGoBack;
 
-        public bool Navigate(Uri source)
-        {
-            return _frame.Navigate(source);
-        }
+        public bool Navigate(Uri source) => _frame.Navigate(source);
 
         public void GoBack()
         {
@@ -126,10 +120,7 @@ namespace Microsoft.Phone.Controls
         public event NavigatedEventHandler Navigated;
         public event NavigationFailedEventHandler NavigationFailed;
 
-        public bool CanGoBack
-        {
-            get { return _backStack.Count > 0; }
-        }
+        public bool CanGoBack => _backStack.Count > 0;
 
         // Finds the page by its XAML path in the app, constructs it, and shows it with the query string.
         public bool Navigate(Uri source)

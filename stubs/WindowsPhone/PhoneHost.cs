@@ -38,10 +38,7 @@ namespace Microsoft.Phone.Shell
         public List<string> Messages { get; private set; }
         public object LastTask { get; private set; }
 
-        public PhoneApplicationPage Page
-        {
-            get { return Frame.Content as PhoneApplicationPage; }
-        }
+        public PhoneApplicationPage Page => Frame.Content as PhoneApplicationPage;
 
         // Starts the app on this thread, which becomes its UI thread: Launching, then /MainPage.xaml.
         public static PhoneHost Start(Func<Application> createApp, TextReader input = null, TextWriter output = null)
@@ -223,10 +220,7 @@ namespace Microsoft.Phone.Shell
                 Write(sb, child, text != null ? depth + 1 : depth);
         }
 
-        private IEnumerable<UIElement> Visible()
-        {
-            return All(Page, true);
-        }
+        private IEnumerable<UIElement> Visible() => All(Page, true);
 
         private static IEnumerable<UIElement> All(UIElement e, bool visibleOnly)
         {

@@ -39,22 +39,13 @@ namespace System.Windows
         internal UIElement VisualParent;
 
         // What this element shows on its own line of the screen; null when it shows nothing itself.
-        protected internal virtual string ScreenText
-        {
-            get { return null; }
-        }
+        protected internal virtual string ScreenText => null;
 
         // The elements this one holds, in screen order.
-        protected internal virtual IEnumerable<UIElement> GetVisualChildren()
-        {
-            return Enumerable.Empty<UIElement>();
-        }
+        protected internal virtual IEnumerable<UIElement> GetVisualChildren() => Enumerable.Empty<UIElement>();
 
         // The user typed text into this element and left it; false when it takes no text.
-        protected internal virtual bool OnTyped(string text)
-        {
-            return false;
-        }
+        protected internal virtual bool OnTyped(string text) => false;
 
         protected virtual void OnMouseLeftButtonDown(MouseButtonEventArgs e) { }
         protected virtual void OnMouseLeftButtonUp(MouseButtonEventArgs e) { }
@@ -107,10 +98,7 @@ namespace System.Windows
         public VerticalAlignment VerticalAlignment { get; set; }
         public Style Style { get; set; }
 
-        public DependencyObject Parent
-        {
-            get { return VisualParent; }
-        }
+        public DependencyObject Parent => VisualParent;
 
         public ResourceDictionary Resources
         {
@@ -118,10 +106,7 @@ namespace System.Windows
             set { _resources = value; }
         }
 
-        internal bool HasResources
-        {
-            get { return _resources != null; }
-        }
+        internal bool HasResources => _resources != null;
 
         // the names of the XAML that this element is the root of
         internal Dictionary<string, object> NameScope;
@@ -148,10 +133,7 @@ namespace System.Windows
             }
         }
 
-        public BindingExpression SetBinding(DependencyProperty dp, Binding binding)
-        {
-            return AddBinding(new BindingExpression(this, binding, dp, null));
-        }
+        public BindingExpression SetBinding(DependencyProperty dp, Binding binding) => AddBinding(new BindingExpression(this, binding, dp, null));
 
         internal BindingExpression AddBinding(BindingExpression expression)
         {

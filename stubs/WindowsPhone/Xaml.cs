@@ -19,10 +19,7 @@ namespace System.Windows
         internal object Component;
 
         // a new element tree from the template; its events go to the component whose XAML holds it
-        public DependencyObject LoadContent()
-        {
-            return (DependencyObject)new Markup.XamlLoader(Component).Create(Content, null);
-        }
+        public DependencyObject LoadContent() => (DependencyObject)new Markup.XamlLoader(Component).Create(Content, null);
     }
 }
 
