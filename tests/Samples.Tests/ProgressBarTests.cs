@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Shapes;
 using Microsoft.Phone.Shell;
@@ -20,6 +21,24 @@ namespace Samples.Tests
             Assert.Equal(1.0, ellipse.Opacity);
             phone.Tap("Custom");
             Assert.True(int.Parse(phone.Find<TextBlock>("CustomResult").Text) > 0);
+        }
+
+        [Fact]
+        public void XamlLoadsNamesResourcesAndAttachedPropertiesAndBackClosesOnTheFirstPage()
+        {
+            var phone = PhoneHost.Start(() => new ProgressBar.App());
+            var title = phone.Find<TextBlock>("PageTitle");
+            Assert.Equal("main page", title.Text);
+            Assert.Same(Application.Current.Resources["PhoneTextTitle1Style"], title.Style);
+            Assert.Equal(1, Grid.GetRow(phone.Find<Grid>("ContentPanel")));
+            Assert.True(SystemTray.GetIsVisible(phone.Page));
+            phone.Tap("progress page");
+            Assert.Same(Application.Current.Resources["PhoneAccentBrush"], phone.Find<Ellipse>("m_ellipse").Fill);
+            phone.Back();
+            Assert.Equal("main page", phone.Find<TextBlock>("PageTitle").Text);
+            Assert.False(phone.IsClosed);
+            phone.Back();
+            Assert.True(phone.IsClosed);
         }
     }
 }
