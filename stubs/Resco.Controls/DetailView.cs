@@ -1,0 +1,22 @@
+// Stands in for Resco.Controls' DetailView: its children (detail items or any other element) shown one under
+// another; its DataContext flows to them.
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Markup;
+
+namespace Resco.Controls
+{
+    [ContentProperty("Children")]
+    public class DetailView : Control
+    {
+        public DetailView()
+        {
+            Children = new UIElementCollection(this);
+        }
+
+        public UIElementCollection Children { get; private set; }
+
+        protected override IEnumerable<UIElement> GetVisualChildren() => Children;
+    }
+}
