@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Globalization;
+using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -70,18 +71,32 @@ namespace Resco.Controls
         {
             object source = DataContext;
             var prop = source == null || DataMember == null ? null : source.GetType().GetProperty(DataMember);
+            var view = Parent as DetailView;
             try
             {
                 if (prop != null)
-                    value = Convert.ChangeType(value, prop.PropertyType, CultureInfo.InvariantCulture);
+                    value = Convert.ChangeType(value, Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType, CultureInfo.InvariantCulture);
             }
             catch (FormatException)
             {
                 return false;
             }
-            if (prop != null)
-                prop.SetValue(source, value, null);
+            if (view != null)
+                view.OnValueChanging(this);
+            try
+            {
+                if (prop != null)
+                    prop.SetValue(source, value, null);
+            }
+            catch (TargetInvocationException ex)
+            {
+                // the data object refuses the value
+                RaiseBindingValidationError(new ValidationErrorEventArgs(ValidationErrorEventAction.Added, new ValidationError(ex.InnerException.Message, ex.InnerException)));
+                return false;
+            }
             Value = value;
+            if (view != null)
+                view.IsDirty = true;
             return true;
         }
     }

@@ -1,5 +1,6 @@
 // Stands in for Resco.Controls' DetailView: its children (detail items or any other element) shown one under
 // another; its DataContext flows to them.
+using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
@@ -17,6 +18,22 @@ namespace Resco.Controls
 
         public UIElementCollection Children { get; private set; }
 
+        // set by a user's edit
+        public bool IsDirty { get; set; }
+
+        // raised before an edit is written
+        public event EventHandler<DetailItemValueChangingEventArgs> ValueChanging;
+
+        internal void OnValueChanging(DetailItem item)
+        {
+            if (ValueChanging != null)
+                ValueChanging(item, new DetailItemValueChangingEventArgs());
+        }
+
         protected override IEnumerable<UIElement> GetVisualChildren() => Children;
+    }
+
+    public class DetailItemValueChangingEventArgs : EventArgs
+    {
     }
 }
