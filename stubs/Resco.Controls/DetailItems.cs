@@ -142,12 +142,13 @@ namespace Resco.Controls
 
         public DetailItemComboBox()
         {
+            _list.Combo = this;
             _list.SelectionChanged += (s, e) =>
             {
                 if (_list.SelectedItem == null)
                     return;
-                _open = false;
-                Write(_list.SelectedItem);
+                _open = PopupHost.IsAnyPopupOpen = false;
+                Write(Member(_list.SelectedItem, SelectedValuePath));
                 _list.SelectedIndex = -1;
             };
         }
@@ -160,11 +161,28 @@ namespace Resco.Controls
 
         public bool UseInlineList { get; set; }
         public TextWrapping TextWrapping { get; set; }
+        public string DisplayMemberPath { get; set; }
+        public string SelectedValuePath { get; set; }
+
+        // it shows the DisplayMemberPath of the entry whose SelectedValuePath is its value
+        protected override string Text
+        {
+            get
+            {
+                foreach (var entry in ItemsSource)
+                    if (Equals(Member(entry, SelectedValuePath), Value))
+                        return Convert.ToString(Member(entry, DisplayMemberPath));
+                return base.Text;
+            }
+        }
+
+        private static object Member(object entry, string path) => path == null ? entry : entry.GetType().GetProperty(path).GetValue(entry, null);
 
         protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)
         {
             _open = StartEdit() && !_open;
             _list.IsPopup = !UseInlineList;
+            PopupHost.IsAnyPopupOpen = _open && _list.IsPopup;
         }
 
         protected override System.Collections.Generic.IEnumerable<UIElement> GetVisualChildren()
@@ -177,7 +195,16 @@ namespace Resco.Controls
         {
             internal bool IsPopup;
 
+            internal DetailItemComboBox Combo;
+
             protected override string ScreenText => IsPopup ? "popup" : null;
+
+            protected override DependencyObject GetContainerForItemOverride() => new Entry();
+        }
+
+        private class Entry : ListBoxItem
+        {
+            protected override string ScreenText => Convert.ToString(Member(Content, ((EntryList)Parent).Combo.DisplayMemberPath));
         }
     }
 }
