@@ -5,6 +5,7 @@ using System.Collections.Specialized;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Microsoft.Phone.Shell;
 
 namespace Resco.Controls
 {
@@ -15,7 +16,20 @@ namespace Resco.Controls
 
     public static class PopupHost
     {
-        public static bool IsAnyPopupOpen { get; internal set; }
+        // the element whose popup is open
+        internal static FrameworkElement Owner;
+
+        // true while a popup is open on the page shown
+        public static bool IsAnyPopupOpen
+        {
+            get
+            {
+                for (var e = Owner; e != null; e = e.Parent as FrameworkElement)
+                    if (e == PhoneHost.Current.Page)
+                        return true;
+                return false;
+            }
+        }
     }
 
     public class AdvancedListItem : ContentControl
