@@ -147,7 +147,8 @@ namespace Resco.Controls
             {
                 if (_list.SelectedItem == null)
                     return;
-                _open = PopupHost.IsAnyPopupOpen = false;
+                _open = false;
+                PopupHost.Owner = null;
                 Write(Member(_list.SelectedItem, SelectedValuePath));
                 _list.SelectedIndex = -1;
             };
@@ -182,7 +183,7 @@ namespace Resco.Controls
         {
             _open = StartEdit() && !_open;
             _list.IsPopup = !UseInlineList;
-            PopupHost.IsAnyPopupOpen = _open && _list.IsPopup;
+            PopupHost.Owner = _open && _list.IsPopup ? this : null;
         }
 
         protected override System.Collections.Generic.IEnumerable<UIElement> GetVisualChildren()
