@@ -141,7 +141,7 @@ namespace Microsoft.Phone.Shell
             Run(() =>
             {
                 if (!element.OnTyped(text))
-                    Print(name + " takes no text");
+                    Print(name + " did not take the text");
             });
         }
 
