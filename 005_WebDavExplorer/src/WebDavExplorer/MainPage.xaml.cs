@@ -13,9 +13,9 @@ namespace WebDavExplorer
 	public partial class MainPage : PhoneApplicationPage
 	{
 		#region Webdav test account - mydisk.se
-			const string WebDavServer = "https://mydisk.se/demo-account";
-			const string WebDavLogin = "demo-account";
-			const string WebDavPassword = "<password>";
+			static readonly string WebDavServer = Environment.GetEnvironmentVariable("WEBDAV_SERVER") ?? "https://mydisk.se/demo-account";
+			static readonly string WebDavLogin = Environment.GetEnvironmentVariable("WEBDAV_LOGIN") ?? "demo-account";
+			static readonly string WebDavPassword = Environment.GetEnvironmentVariable("WEBDAV_PASSWORD") ?? "<password>";
 		#endregion
 
 		#region Dummy Item class used for "Loading" ListBox's string
