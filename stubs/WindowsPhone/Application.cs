@@ -128,8 +128,6 @@ namespace System.Windows.Threading
         internal readonly List<DispatcherTimer> Timers = new List<DispatcherTimer>();
         internal Thread Thread;
 
-        public bool CheckAccess() => Thread.CurrentThread == Thread;
-
         public void BeginInvoke(Action a)
         {
             _queue.Enqueue(a);

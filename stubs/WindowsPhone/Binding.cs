@@ -6,8 +6,6 @@ using System.Reflection;
 
 namespace System.Windows.Data
 {
-    public enum BindingMode { OneWay = 1, OneTime, TwoWay }
-
     public class Binding
     {
         public Binding() { }
@@ -17,7 +15,6 @@ namespace System.Windows.Data
         }
         public PropertyPath Path { get; set; }
         public object Source { get; set; }
-        public BindingMode Mode { get; set; }
     }
 
     // Follows the source (Binding.Source, else the target's DataContext) along the path, and sets the

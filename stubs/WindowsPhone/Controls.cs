@@ -29,9 +29,6 @@ namespace System.Windows.Controls
         public double FontSize { get; set; }
         public Brush Foreground { get; set; }
         public Brush Background { get; set; }
-        public Brush BorderBrush { get; set; }
-        public Thickness BorderThickness { get; set; }
-        public Thickness Padding { get; set; }
 
         public bool Focus() => IsEnabled && Visibility == Visibility.Visible;
     }
@@ -169,9 +166,6 @@ namespace System.Windows.Controls
             get { return (Brush)GetValue(BackgroundProperty); }
             set { SetValue(BackgroundProperty, value); }
         }
-        public Brush BorderBrush { get; set; }
-        public Thickness BorderThickness { get; set; }
-        public Thickness Padding { get; set; }
 
         protected internal override IEnumerable<UIElement> GetVisualChildren()
         {
@@ -488,7 +482,6 @@ namespace System.Windows.Shapes
     public class Shape : FrameworkElement
     {
         public Brush Fill { get; set; }
-        public Brush Stroke { get; set; }
     }
 
     public class Ellipse : Shape

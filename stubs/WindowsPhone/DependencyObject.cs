@@ -63,8 +63,6 @@ namespace System.Windows
 
         public Dispatcher Dispatcher => Dispatcher.UI;
 
-        public bool CheckAccess() => Dispatcher.UI.CheckAccess();
-
         public object GetValue(DependencyProperty dp)
         {
             object value;
@@ -88,7 +86,6 @@ namespace System.Windows
     public enum HorizontalAlignment { Left, Center, Right, Stretch }
     public enum VerticalAlignment { Top, Center, Bottom, Stretch }
     public enum TextWrapping { Wrap = 1, NoWrap }
-    public enum TextAlignment { Center, Left, Right }
     public enum GridUnitType { Auto, Pixel, Star }
 
     public struct Thickness

@@ -195,10 +195,7 @@ namespace Microsoft.Phone.Shell
     public class ClosingEventArgs : EventArgs { }
     public class DeactivatedEventArgs : EventArgs { }
 
-    public class ActivatedEventArgs : EventArgs
-    {
-        public bool IsApplicationInstancePreserved { get; internal set; }
-    }
+    public class ActivatedEventArgs : EventArgs { }
 
     // Declared in App.xaml; the phone host raises its events.
     public class PhoneApplicationService
@@ -219,7 +216,7 @@ namespace Microsoft.Phone.Shell
 
         internal void RaiseLaunching() { if (Launching != null) Launching(this, new LaunchingEventArgs()); }
         internal void RaiseClosing() { if (Closing != null) Closing(this, new ClosingEventArgs()); }
-        internal void RaiseActivated() { if (Activated != null) Activated(this, new ActivatedEventArgs { IsApplicationInstancePreserved = true }); }
+        internal void RaiseActivated() { if (Activated != null) Activated(this, new ActivatedEventArgs()); }
         internal void RaiseDeactivated() { if (Deactivated != null) Deactivated(this, new DeactivatedEventArgs()); }
     }
 
@@ -292,12 +289,11 @@ namespace Microsoft.Phone.Tasks
     public sealed class EmailComposeTask
     {
         public string To { get; set; }
-        public string Subject { get; set; }
         public string Body { get; set; }
 
         public void Show()
         {
-            PhoneHost.Current.ShowTask(this, "E-mail to " + To + ": " + Subject + Body);
+            PhoneHost.Current.ShowTask(this, "E-mail to " + To + ": " + Body);
         }
     }
 }
