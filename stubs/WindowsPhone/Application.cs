@@ -90,8 +90,7 @@ namespace System.Windows
         internal bool Handle(Exception ex)
         {
             var args = new ApplicationUnhandledExceptionEventArgs(ex, false);
-            if (UnhandledException != null)
-                UnhandledException(this, args);
+            UnhandledException?.Invoke(this, args);
             return args.Handled;
         }
     }
@@ -204,8 +203,7 @@ namespace System.Windows.Threading
 
         internal void Fire()
         {
-            if (Tick != null)
-                Tick(this, EventArgs.Empty);
+            Tick?.Invoke(this, EventArgs.Empty);
         }
     }
 }

@@ -393,8 +393,7 @@ namespace System.Windows.Controls.Primitives
 
         protected virtual void OnClick()
         {
-            if (Click != null)
-                Click(this, new RoutedEventArgs { OriginalSource = this });
+            Click?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
         }
 
         protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
@@ -459,8 +458,7 @@ namespace System.Windows.Controls.Primitives
                     item.IsSelected = i == index;
             }
             var added = SelectedItem != null ? new List<object> { SelectedItem } : new List<object>();
-            if (SelectionChanged != null)
-                SelectionChanged(this, new SelectionChangedEventArgs(removed, added) { OriginalSource = this });
+            SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(removed, added) { OriginalSource = this });
         }
 
         internal override void Regenerate()
@@ -470,8 +468,7 @@ namespace System.Windows.Controls.Primitives
             {
                 // the items changed: the selection is gone
                 _selectedIndex = -1;
-                if (SelectionChanged != null)
-                    SelectionChanged(this, new SelectionChangedEventArgs(new List<object>(), new List<object>()) { OriginalSource = this });
+                SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(new List<object>(), new List<object>()) { OriginalSource = this });
             }
         }
     }

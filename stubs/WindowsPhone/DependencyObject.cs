@@ -77,8 +77,7 @@ namespace System.Windows
                 return;
             if (dp.Metadata != null && dp.Metadata.Callback != null)
                 dp.Metadata.Callback(this, new DependencyPropertyChangedEventArgs(dp, old, value));
-            if (ValueChanged != null)
-                ValueChanged(dp);
+            ValueChanged?.Invoke(dp);
         }
     }
 

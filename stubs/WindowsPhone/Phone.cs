@@ -140,8 +140,7 @@ namespace Microsoft.Phone.Controls
             }
             catch (Exception ex)
             {
-                if (NavigationFailed != null)
-                    NavigationFailed(this, new NavigationFailedEventArgs(source, ex));
+                NavigationFailed?.Invoke(this, new NavigationFailedEventArgs(source, ex));
                 PhoneHost.Current.Print("Navigation failed: " + source + ": " + ex.Message);
                 return false;
             }
@@ -180,8 +179,7 @@ namespace Microsoft.Phone.Controls
             page.RenderSize = new Size(480, 800);
             Content = page;
             var e = new NavigationEventArgs(page, page.Source) { NavigationMode = mode };
-            if (Navigated != null)
-                Navigated(this, e);
+            Navigated?.Invoke(this, e);
             page.NavigatedTo(e);
             page.RaiseLoaded();
             return true;
@@ -214,10 +212,10 @@ namespace Microsoft.Phone.Shell
         public event EventHandler<ActivatedEventArgs> Activated;
         public event EventHandler<DeactivatedEventArgs> Deactivated;
 
-        internal void RaiseLaunching() { if (Launching != null) Launching(this, new LaunchingEventArgs()); }
-        internal void RaiseClosing() { if (Closing != null) Closing(this, new ClosingEventArgs()); }
-        internal void RaiseActivated() { if (Activated != null) Activated(this, new ActivatedEventArgs()); }
-        internal void RaiseDeactivated() { if (Deactivated != null) Deactivated(this, new DeactivatedEventArgs()); }
+        internal void RaiseLaunching() => Launching?.Invoke(this, new LaunchingEventArgs());
+        internal void RaiseClosing() => Closing?.Invoke(this, new ClosingEventArgs());
+        internal void RaiseActivated() => Activated?.Invoke(this, new ActivatedEventArgs());
+        internal void RaiseDeactivated() => Deactivated?.Invoke(this, new DeactivatedEventArgs());
     }
 
     public static class SystemTray

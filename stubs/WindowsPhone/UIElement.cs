@@ -188,8 +188,7 @@ namespace System.Windows
 
         internal void RaiseLoaded()
         {
-            if (Loaded != null)
-                Loaded(this, new RoutedEventArgs { OriginalSource = this });
+            Loaded?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
             foreach (var child in GetVisualChildren().OfType<FrameworkElement>())
                 child.RaiseLoaded();
         }
