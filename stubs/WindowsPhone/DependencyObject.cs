@@ -5,32 +5,13 @@ using System.Windows.Threading;
 
 namespace System.Windows
 {
-    public delegate void PropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e);
-
     public class PropertyMetadata
     {
-        public PropertyMetadata(object defaultValue) : this(defaultValue, null) { }
-        public PropertyMetadata(PropertyChangedCallback callback) : this(null, callback) { }
-        public PropertyMetadata(object defaultValue, PropertyChangedCallback callback)
+        public PropertyMetadata(object defaultValue)
         {
             DefaultValue = defaultValue;
-            Callback = callback;
         }
         public object DefaultValue { get; private set; }
-        internal PropertyChangedCallback Callback { get; private set; }
-    }
-
-    public class DependencyPropertyChangedEventArgs : EventArgs
-    {
-        internal DependencyPropertyChangedEventArgs(DependencyProperty property, object oldValue, object newValue)
-        {
-            Property = property;
-            OldValue = oldValue;
-            NewValue = newValue;
-        }
-        public DependencyProperty Property { get; private set; }
-        public object OldValue { get; private set; }
-        public object NewValue { get; private set; }
     }
 
     public class DependencyProperty
@@ -75,8 +56,6 @@ namespace System.Windows
             _values[dp] = value;
             if (Equals(old, value))
                 return;
-            if (dp.Metadata != null && dp.Metadata.Callback != null)
-                dp.Metadata.Callback(this, new DependencyPropertyChangedEventArgs(dp, old, value));
             ValueChanged?.Invoke(dp);
         }
     }

@@ -69,16 +69,14 @@ namespace System.Windows.Media.Imaging
         public int PixelHeight { get; protected set; }
     }
 
-    // a bitmap held in memory, 32-bit ARGB pixels
+    // a bitmap of the given size
     public class WriteableBitmap : BitmapSource
     {
         public WriteableBitmap(int pixelWidth, int pixelHeight)
         {
             PixelWidth = pixelWidth;
             PixelHeight = pixelHeight;
-            Pixels = new int[pixelWidth * pixelHeight];
         }
-        public int[] Pixels { get; private set; }
     }
 }
 
@@ -100,7 +98,6 @@ namespace System.Windows.Documents
 {
     public class Run : DependencyObject
     {
-        public string Text { get; set; }
     }
 }
 
