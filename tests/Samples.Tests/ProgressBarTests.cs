@@ -24,6 +24,25 @@ namespace Samples.Tests
         }
 
         [Fact]
+        public void CustomBlinksWhileCheckedWhateverOtherBoxesAreChecked()
+        {
+            var phone = PhoneHost.Start(() => new ProgressBar.App());
+            phone.Tap("progress page");
+            var ellipse = phone.Find<Ellipse>("m_ellipse");
+            phone.Tap("Custom");
+            phone.Tap("None");
+            phone.Tap("Custom");
+            double opacity = ellipse.Opacity;
+            phone.Wait(700);
+            Assert.Equal(opacity, ellipse.Opacity);
+            phone.Tap("Custom");
+            phone.Wait(700);
+            Assert.NotEqual(opacity, ellipse.Opacity);
+            phone.Tap("Custom");
+            phone.Tap("None");
+        }
+
+        [Fact]
         public void XamlLoadsNamesResourcesAndAttachedPropertiesAndBackClosesOnTheFirstPage()
         {
             var phone = PhoneHost.Start(() => new ProgressBar.App());

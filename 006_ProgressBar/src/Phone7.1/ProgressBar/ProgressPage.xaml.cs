@@ -56,12 +56,12 @@ namespace ProgressBar
             bool? bChecked = checkBox.IsChecked;
             if (bChecked != null)
             {
+                if (checkBox == CustomProgressCheckBox)
+                {
+                    StartStopTimerAnimation((bool)bChecked); // Turn animation on or off
+                }
                 if (nChecks == 0)
                 {
-                    if (checkBox == CustomProgressCheckBox)
-                    {
-                        StartStopTimerAnimation(true); // Turn on animation
-                    }
                     _worker.Start(); // Start worker thread
                 }
                 if ((bool)bChecked)
@@ -70,10 +70,6 @@ namespace ProgressBar
                     nChecks--;
                 if (nChecks == 0)
                 {
-                    if (checkBox == CustomProgressCheckBox)
-                    {
-                        StartStopTimerAnimation(false); // Turn off animation
-                    }
                     _worker.Stop(); // Stop worker thread
                     Performance = _worker.Performance;
 
