@@ -73,6 +73,20 @@ namespace Samples.Tests
             Assert.Equal("notes.txt", Names);
             _phone.Back();
             Assert.Equal(Env("SERVER"), Title);
+            _phone.Tap("Loading"); // the placeholder while the folder loads
+            Assert.Equal(Visibility.Collapsed, _phone.Find<ListBox>("PopupList").Visibility);
+            _phone.Wait(500);
+            Assert.Equal("Documents Photos readme.txt", Names);
+            _phone.Back();
+            Assert.True(_phone.IsClosed);
+        }
+
+        [Fact]
+        public void CancelledNotice()
+        {
+            _phone = PhoneHost.Start(() => new WebDavExplorer.App(), new StringReader("cancel"));
+            Do("new folder", "upload", "upload isolated storage", "download folder");
+            Assert.Single(_phone.Messages);
             _phone.Back();
             Assert.True(_phone.IsClosed);
         }

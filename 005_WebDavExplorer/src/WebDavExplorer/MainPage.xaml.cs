@@ -280,7 +280,8 @@ namespace WebDavExplorer
 		/// <param name="e">e</param>
 		private void appbar_NewFolder(object sender, EventArgs e)
 		{
-			_Folder.MakeDirectory("NewFolder", new NetAsyncCallback(DefaultAsyncCallback), null);
+			if (_Folder != null)
+				_Folder.MakeDirectory("NewFolder", new NetAsyncCallback(DefaultAsyncCallback), null);
 		}
 
 		/// <summary>
@@ -295,7 +296,8 @@ namespace WebDavExplorer
 			MemoryStream stream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(data));
 
 			//Begin upload and register method to be called on completion:
-			_Folder.Upload(stream, "Test.txt", new NetAsyncCallback(DefaultAsyncCallback), null);
+			if (_Folder != null)
+				_Folder.Upload(stream, "Test.txt", new NetAsyncCallback(DefaultAsyncCallback), null);
 		}
 
 		/// <summary>
@@ -306,7 +308,8 @@ namespace WebDavExplorer
 		private void appbar_UploadIsolatedStore(object sender, EventArgs e)
 		{
 			/*Specifying "\\" root folder of the isolated storage, will upload its whole content.*/
-			_Folder.Upload(@"\", new NetAsyncCallback(DefaultAsyncCallback), null);
+			if (_Folder != null)
+				_Folder.Upload(@"\", new NetAsyncCallback(DefaultAsyncCallback), null);
 		}
 
 		/// <summary>
@@ -317,7 +320,8 @@ namespace WebDavExplorer
 		private void appbar_DownloadFolder(object sender, EventArgs e)
 		{
 			/*"\\" is the root folder of the isolated storage.*/
-			_Folder.Download(@"\", new NetAsyncCallback(DefaultAsyncCallback), null);
+			if (_Folder != null)
+				_Folder.Download(@"\", new NetAsyncCallback(DefaultAsyncCallback), null);
 		}
 
 		private void ContentList_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -329,7 +333,7 @@ namespace WebDavExplorer
 				return;
 			}
 
-			if (ContentList.SelectedItem != null)
+			if (ContentList.SelectedItem is NetFile)
 			{
 				NetFile selectedFile = (NetFile)ContentList.SelectedItem;
 				//Select the file:
@@ -396,7 +400,7 @@ namespace WebDavExplorer
 		private void ContentList_ManipulationCompleted(object sender, System.Windows.Input.ManipulationCompletedEventArgs e)
 		{
 			//found Air HTC Radar tap:
-			if (!e.Handled && !e.IsInertial && ContentList.SelectedItem != null)
+			if (!e.Handled && !e.IsInertial && ContentList.SelectedItem is NetFile)
 			{
 				var touch = e.TotalManipulation.Translation;
 				if (touch.X < 10 && touch.Y < 10)
