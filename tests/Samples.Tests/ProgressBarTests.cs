@@ -24,7 +24,7 @@ namespace Samples.Tests
         }
 
         [Fact]
-        public void CustomBlinksWhileCheckedWhateverOtherBoxesAreChecked()
+        public void CustomBlinksWhileCheckedWhateverOtherBoxesAreCheckedAndStopsWhenThePageCloses()
         {
             var phone = PhoneHost.Start(() => new ProgressBar.App());
             phone.Tap("progress page");
@@ -38,8 +38,10 @@ namespace Samples.Tests
             phone.Tap("Custom");
             phone.Wait(700);
             Assert.NotEqual(opacity, ellipse.Opacity);
-            phone.Tap("Custom");
-            phone.Tap("None");
+            phone.Back();
+            opacity = ellipse.Opacity;
+            phone.Wait(700);
+            Assert.Equal(opacity, ellipse.Opacity);
         }
 
         [Fact]

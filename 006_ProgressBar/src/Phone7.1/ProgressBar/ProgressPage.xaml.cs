@@ -95,6 +95,8 @@ namespace ProgressBar
         {
             // Cleanup to be safe
             _worker.Stop();
+            if (e.NavigationMode == NavigationMode.Back)
+                StartStopTimerAnimation(false); // The page closes: stop the blink
             base.OnNavigatingFrom(e);
         }
 
