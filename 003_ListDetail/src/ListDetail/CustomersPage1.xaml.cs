@@ -37,7 +37,7 @@ namespace ListDetail
         {
             if (MainListBox.SelectedIndex >= 0)
             {
-                Customer customer = (Customer)Customers.Instance.Items[MainListBox.SelectedIndex];
+                Customer customer = Customers.Instance.Items[MainListBox.SelectedIndex];
                 Microsoft.Phone.Tasks.PhoneCallTask phoneCallTask = new Microsoft.Phone.Tasks.PhoneCallTask();
 
                 phoneCallTask.PhoneNumber = customer.Telephone1;
@@ -51,7 +51,7 @@ namespace ListDetail
         {
             if (MainListBox.SelectedIndex >= 0)
             {
-                Customer customer = (Customer)Customers.Instance.Items[MainListBox.SelectedIndex];
+                Customer customer = Customers.Instance.Items[MainListBox.SelectedIndex];
                 EmailComposeTask emailComposeTask = new EmailComposeTask();
                 emailComposeTask.To = customer.EMailAddress1;
                 emailComposeTask.Body = "\n\n---Sent from Contoso Sample App";

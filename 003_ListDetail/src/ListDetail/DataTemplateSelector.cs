@@ -24,9 +24,6 @@ namespace ListDetail
         public DataTemplate SelectTemplate(object itemObject, DependencyObject container, bool isItemSelected)
         {
             Customer customer = (Customer)itemObject;
-            AdvancedListItem advItem = (AdvancedListItem)container;
-            IList coll = (IList)ListDetail.Customers.Instance.Items;
-            int i = coll.IndexOf(customer);
 
             if (isItemSelected)
             {
