@@ -108,11 +108,11 @@ namespace ListDetail
             }
         }
 
-        event PropertyChangedEventHandler properyChanged;
+        event PropertyChangedEventHandler propertyChanged;
         public event PropertyChangedEventHandler PropertyChanged
         {
-            add { properyChanged += value; }
-            remove { properyChanged -= value; }
+            add { propertyChanged += value; }
+            remove { propertyChanged -= value; }
         }
 
 
@@ -129,8 +129,8 @@ namespace ListDetail
 
         protected virtual void OnPropertyChanged(string propertyName)
         {
-            if (properyChanged != null)
-                properyChanged(this, new PropertyChangedEventArgs(propertyName));
+            if (propertyChanged != null)
+                propertyChanged(this, new PropertyChangedEventArgs(propertyName));
         }
 
 
