@@ -27,7 +27,7 @@ namespace ListDetail
             Clear();
 
             string selectedItem = "";
-                      if (NavigationContext.QueryString.TryGetValue("selectedItem", out selectedItem))
+            if (NavigationContext.QueryString.TryGetValue("selectedItem", out selectedItem))
             {
                 int index = int.Parse(selectedItem);
                 m_originalCustomer = Customers.Instance.Items[index];
