@@ -36,7 +36,7 @@ namespace ProgressBar
                 _thread.Join();
                 _thread = null;
                 int dt = (Environment.TickCount - _startTime);
-                Performance = (int)((1000.0 * (double)_count) / dt);
+                Performance = (int)((1000.0 * _count) / dt);
             }
         }
         private Thread _thread;
