@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
@@ -114,7 +115,7 @@ namespace Resco.Net
 			using (HttpResponseMessage response = Client.Send("PROPFIND", Url,
 				new StringContent(PropFind, Encoding.UTF8, "text/xml"), token, "Depth", "1"))
 			{
-				if ((int)response.StatusCode != 207)
+				if (response.StatusCode != HttpStatusCode.MultiStatus)
 					throw new Exception(WebDavClient.Text(response));
 				XDocument doc = XDocument.Load(response.Content.ReadAsStream(token));
 				Uri self = new Uri(Url);
