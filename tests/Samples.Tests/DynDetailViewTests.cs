@@ -79,6 +79,10 @@ namespace Samples.Tests
             _phone.Tap("Date2", 2);
             Assert.Equal("date2", ((DetailItem)view.Children[1]).Name);
             Assert.Equal(_data.Date2, _phone.Find<DetailItem>("date2").Value);
+            _phone.Tap("Numeric1", 2);
+            _phone.Tap("Numeric2", 2);
+            _phone.Tap("Numeric1", 2);
+            Assert.Equal("numeric1", ((DetailItem)view.Children[2]).Name);
         }
 
         [Fact]

@@ -245,7 +245,8 @@ namespace DynDetailView
       if (checkBox.IsChecked.Value)
       {
         IList col = detailView1.Children;
-        int iIndex = 0;
+        // with no twin in the view: after the items that stand before it
+        int iIndex = allItems.GetRange(0, allItems.IndexOf(item)).FindAll(col.Contains).Count;
         for (int i = 0; i < col.Count; i++)
         {
           UIElement el = (UIElement) col[i];
