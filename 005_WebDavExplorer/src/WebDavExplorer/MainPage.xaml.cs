@@ -120,26 +120,27 @@ namespace WebDavExplorer
 		private void DefaultEnumCallback(NetEnumResult er)
 		{
 			NetFile f = (NetFile)er.State;
+			//Filled apart: the shown list changes only for the browsed folder
+			List<NetFile> files = new List<NetFile>();
 			try
 			{
-				_Files.Clear();
 				NetFile f2;
 				while ((f2 = er.GetNextFile()) != null)
 				{
 					int i = 0;
-					for (; i < _Files.Count; i++)
+					for (; i < files.Count; i++)
 					{
-						if (f2.IsDirectory != _Files[i].IsDirectory)
+						if (f2.IsDirectory != files[i].IsDirectory)
 						{
 							if (f2.IsDirectory)
 								break;
 							else
 								continue;
 						}
-						if (0 > string.Compare(f2.Name, _Files[i].Name, StringComparison.CurrentCultureIgnoreCase))
+						if (0 > string.Compare(f2.Name, files[i].Name, StringComparison.CurrentCultureIgnoreCase))
 							break;
 					}
-					_Files.Insert(i, f2);
+					files.Insert(i, f2);
 				}
 			}
 			catch (Exception ex)
@@ -152,6 +153,7 @@ namespace WebDavExplorer
 			}
 			if (object.ReferenceEquals(f, _Folder))
 			{
+				_Files = files;
 				_CurrentEnumRequest = null;
 				RefreshList();
 			}
@@ -403,7 +405,7 @@ namespace WebDavExplorer
 			if (!e.Handled && !e.IsInertial && ContentList.SelectedItem is NetFile)
 			{
 				var touch = e.TotalManipulation.Translation;
-				if (touch.X < 10 && touch.Y < 10)
+				if (Math.Abs(touch.X) < 10 && Math.Abs(touch.Y) < 10)
 					ShowPopup();
 			}
 		}
