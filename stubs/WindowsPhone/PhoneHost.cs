@@ -166,6 +166,7 @@ namespace Microsoft.Phone.Shell
         {
             Run(() =>
             {
+                Page.NavigatingFrom(new System.Windows.Navigation.NavigatingCancelEventArgs(new Uri("app://external/", UriKind.Absolute), System.Windows.Navigation.NavigationMode.New));
                 Page.NavigatedFrom(new System.Windows.Navigation.NavigationEventArgs(null, new Uri("app://external/", UriKind.Absolute)));
                 if (PhoneApplicationService.Current != null)
                     PhoneApplicationService.Current.RaiseDeactivated();

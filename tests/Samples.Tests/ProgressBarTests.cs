@@ -1,3 +1,4 @@
+using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Shapes;
@@ -37,6 +38,13 @@ namespace Samples.Tests
             Assert.Equal(opacity, ellipse.Opacity);
             phone.Tap("Custom");
             phone.Wait(700);
+            Assert.NotEqual(opacity, ellipse.Opacity);
+            phone.Home(); // the worker and the blink run again on return
+            var count = typeof(ProgressBar.Worker).GetField("_count", BindingFlags.NonPublic | BindingFlags.Static);
+            object counted = count.GetValue(null);
+            opacity = ellipse.Opacity;
+            phone.Wait(700);
+            Assert.NotEqual(counted, count.GetValue(null));
             Assert.NotEqual(opacity, ellipse.Opacity);
             phone.Back();
             opacity = ellipse.Opacity;

@@ -94,9 +94,17 @@ namespace ProgressBar
         {
             // Cleanup to be safe
             _worker.Stop();
-            if (e.NavigationMode == NavigationMode.Back)
-                StartStopTimerAnimation(false); // The page closes: stop the blink
+            StartStopTimerAnimation(false); // Stop the blink too; OnNavigatedTo starts both again
             base.OnNavigatingFrom(e);
+        }
+
+        protected override void OnNavigatedTo(NavigationEventArgs e)
+        {
+            base.OnNavigatedTo(e);
+            // Back on the page: run again what the checked boxes ask for
+            if (nChecks > 0)
+                _worker.Start();
+            StartStopTimerAnimation(CustomProgressCheckBox.IsChecked == true);
         }
 
         public int Performance
